@@ -107,7 +107,7 @@ namespace FileSADAME {
             TextBlock textLoad = SettingMenu.SelectedItem as TextBlock;
             // Pages are chosen from the selected menu TextBlock; a null page leaves the current
             // one in the frame.
-            Page page = Config.SetPageBindeing(textLoad);
+            Page page = FiSADAConfig.Config.SetPageBindeing(textLoad);
             if ( page != null )
                 SettingFrame.Content = page;
         }
