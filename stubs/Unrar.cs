@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using SharpCompress.Archives.Rar;
+using SharpCompress.Compressors.Deflate;
 using SharpCompress.Readers;
 
 namespace FileSADAME
@@ -122,6 +123,7 @@ namespace FileSADAME
 			}
 			Directory.CreateDirectory(Path.GetDirectoryName(target));
 			ExtractionProgressEventArgs pg = new ExtractionProgressEventArgs { FileName = entry.Key };
+			CRC32 crc = new CRC32();
 			using (Stream src = entry.OpenEntryStream())
 			using (FileStream dst = File.Create(target)) {
 				byte[] buf = new byte[81920];
@@ -129,6 +131,7 @@ namespace FileSADAME
 				int n;
 				while ((n = src.Read(buf, 0, buf.Length)) > 0) {
 					dst.Write(buf, 0, n);
+					crc.SlurpBlock(buf, 0, n);
 					done += n;
 					pg.PercentComplete = entry.Size > 0 ? done * 100.0 / entry.Size : 100.0;
 					if (ExtractionProgress != null) {
@@ -138,6 +141,10 @@ namespace FileSADAME
 						throw new OperationCanceledException(entry.Key);
 					}
 				}
+			}
+			// A wrong password gives data of another checksum.
+			if ((UInt32)crc.Crc32Result != (UInt32)entry.Crc) {
+				throw new InvalidDataException(entry.Key);
 			}
 		}
 
