@@ -139,13 +139,20 @@ namespace FileSADAME
             {
                 // Matching by process name alone could hit an unrelated executable with the same
                 // name. Comparing the full module path, ignoring case, avoids that. Reading
-                // MainModule can throw for processes this one cannot inspect.
-                if ((process.Id != curProcess.Id) &&
-                    (String.Compare(process.MainModule.FileName,
-                    curProcess.MainModule.FileName, true) == 0))
+                // MainModule can throw for processes this one cannot inspect, so those are passed
+                // over.
+                try
                 {
-                    //実行ファイルのパスが同じとき
-                    return process;
+                    if ((process.Id != curProcess.Id) &&
+                        (String.Compare(process.MainModule.FileName,
+                        curProcess.MainModule.FileName, true) == 0))
+                    {
+                        //実行ファイルのパスが同じとき
+                        return process;
+                    }
+                }
+                catch (Exception)
+                {
                 }
             }
             return null;

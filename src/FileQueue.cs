@@ -360,6 +360,13 @@ namespace FileSADAME
 			return aq;
 		}
 
+		public static Boolean HasQueue()
+		{
+			lock(fq) {
+				return fq.Count > 0;
+			}
+		}
+
 		public static void FreeMemory()
 		{
 			// Forces a full collection before every dequeue, which blocks while it runs.

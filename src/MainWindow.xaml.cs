@@ -123,7 +123,8 @@ namespace FileSADAME {
         
         /// <summary>
         /// Only one worker exists at a time. A job added while it runs is picked up by the same
-        /// loop through FileQueue.GetQueue; a new worker starts only after runWorkerCompleted has
+        /// loop through FileQueue.GetQueue, or, when the loop has already ended, by the run that
+        /// runWorkerCompleted starts again; a new worker starts only after runWorkerCompleted has
         /// cleared the field.
         /// </summary>
         public void AddQueue(FileQueue qu) {
@@ -163,6 +164,11 @@ namespace FileSADAME {
         }
         
         protected void runWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            // A job added after the loop found the queue empty runs on the same worker again.
+            if ( FileQueue.HasQueue() ) {
+                worker.RunWorkerAsync();
+                return;
+            }
             // Clearing the field lets the next AddQueue start a fresh worker.
             this.worker = null;
         }
@@ -381,6 +387,8 @@ namespace FileSADAME {
                     string msg;
                     lock ( errors ) {
                         if ( errors.Count == 0 ) {
+                            // Cleared under the lock, so a later AddError sets it again.
+                            errorUpdate = false;
                             break;
                         }
                         msg = errors.Dequeue();
@@ -391,7 +399,6 @@ namespace FileSADAME {
                     tb.Text = Properties.Resources.ErrorReport + msg;
                     status.Children.Add(tb);
                 }
-                errorUpdate = false;
             }
             if ( endUpdate ) {
                 // With errors, only the error lines stay visible and the cancel icon becomes a

@@ -205,10 +205,18 @@ namespace FileSADAME
 
                     if (quStatus.CancelAll)
                     {
+                        zip.Dispose();
                         break;
                     }
 
-                    zip.Save(cmp);
+                    try
+                    {
+                        zip.Save(cmp);
+                    }
+                    finally
+                    {
+                        zip.Dispose();
+                    }
 
                     // If cancelled during Save, the folder is neither queued for deletion nor
                     // counted, even when a ZIP file was written.
