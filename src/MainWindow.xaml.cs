@@ -100,7 +100,7 @@ namespace FileSADAME {
             XMLAccess.LoadConfig();
             
             SettingMenu.SelectionChanged += new SelectionChangedEventHandler(loadSettingPage);
-            MainTab.SelectionChanged += new SelectionChangedEventHandler(SelectionChangedEventHandler);
+            MainTab.SelectionChanged += new SelectionChangedEventHandler(mainTabSelectionChanged);
         }
         
         protected void loadSettingPage(object sender, SelectionChangedEventArgs e) {
@@ -111,7 +111,7 @@ namespace FileSADAME {
             if ( page != null )
                 SettingFrame.Content = page;
         }
-        protected void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e) {
+        protected void mainTabSelectionChanged(object sender, SelectionChangedEventArgs e) {
             // Leaving the settings tab saves the configuration. The tab is recognised by its
             // header text, so this string must match the XAML.
             if ( e.RemovedItems.Count > 0 ) {
